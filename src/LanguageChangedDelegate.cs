@@ -1,0 +1,2 @@
+/*! Called by LangManager when the current language changes */
+public delegate void LanguageChangedDelegate();
