@@ -92,6 +92,8 @@ public static class Scene
 				screen.AppendLine();
 			}
 		}
+		foreach (PackedSprite panel in game.Hud.m_help.GetComponentsInChildren<PackedSprite>())
+			screen.AppendLine("panel " + panel.name);
 		if (game.Hud.m_level.active)
 			screen.AppendLine(DescribeLevel(game.Hud));
 		return screen.ToString();
@@ -211,9 +213,9 @@ public static class Scene
 	private static void BuildCameraScene()
 	{
 		Node("SuperCamera", null).AddComponent<Camera>().gameObject.AddComponent<SuperCamera>();
-		Sprite("RenderPlane", null, 0, 0).gameObject.AddComponent<Renderer>();
+		Node("RenderPlane", null).AddComponent<global::Sprite>().gameObject.AddComponent<Renderer>();
 		foreach (string sBorder in new[] { "BorderRight", "BorderUp", "BorderLeft", "BorderDown" })
-			Sprite(sBorder, null, 0, 0).Hide(true);
+			Node(sBorder, null).AddComponent<global::Sprite>().Hide(true);
 	}
 
 	private static GameObject Node(string sName, Transform parent, float fX = 0, float fY = 0)
