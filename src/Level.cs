@@ -549,6 +549,7 @@ public class Level : GameScene
 		}
 		
 		nRightAnswer				= m_quizzes[m_nCurrentQuizz].RightAnswer;
+		m_quizzes[m_nCurrentQuizz].Answered = true;
 		
 		if( nAnswer == nRightAnswer )
 		{

@@ -41,8 +41,9 @@ static class Play
 	/*! Waits until the level's clock (GameTime, one unit a second at normal speed) reaches fTime */
 	public static void Until(float fTime)
 	{
-		while (GameSingleton.Instance.GameScene.GameTime < fTime - 0.01f)
+		for (int i = 0; i < 10000 && GameSingleton.Instance.GameScene.GameTime < fTime - 0.01f; ++i)
 			Scene.Wait(Scene.FRAME);
+		Assert.True(GameSingleton.Instance.GameScene.GameTime >= fTime - 0.01f, "the level's clock stopped");
 	}
 
 	public static string Screen { get { return Scene.Describe(); } }
