@@ -156,11 +156,10 @@ public class UIButton : SpriteRoot, IUIObject
 	/*! The label: the SpriteText under the button, made when there is none */
 	public string Text
 	{
-		get { SpriteText[] labels = GetComponentsInChildren<SpriteText>(true); return labels.Length > 0 ? labels[0].Text : string.Empty; }
+		get { SpriteText label = Label(); return label != null ? label.Text : string.Empty; }
 		set
 		{
-			SpriteText[] labels = GetComponentsInChildren<SpriteText>(true);
-			SpriteText label = labels.Length > 0 ? labels[0] : null;
+			SpriteText label = Label();
 			if (label == null)
 			{
 				GameObject go = new GameObject("text");
@@ -169,6 +168,12 @@ public class UIButton : SpriteRoot, IUIObject
 			}
 			label.Text = value;
 		}
+	}
+
+	private SpriteText Label()
+	{
+		SpriteText[] labels = GetComponentsInChildren<SpriteText>(true);
+		return labels.Length > 0 ? labels[0] : null;
 	}
 
 	public void SetControlState(CONTROL_STATE state)
