@@ -69,8 +69,10 @@ public abstract class Cell : Entity
 		GameScene scene = GameSingleton.Instance.GameScene;
 		if( !m_bAppeared )
 		{
+			if( scene.RealGameTime < m_fDelay )
+				return;
 			Entity superCell = EntityManager.Instance.GetEntity( m_sSuperCell );
-			if( scene.RealGameTime < m_fDelay || ( m_sSuperCell != string.Empty && ( superCell == null || !superCell.Active ) ) )
+			if( m_sSuperCell != string.Empty && ( superCell == null || !superCell.Active ) )
 				return;
 			m_bAppeared = true;
 			gameObject.SetActiveRecursively( true );
