@@ -163,6 +163,7 @@ public class Dialog : GameScene
         string sKey;
         NPC npc;
         bool bFoundTitle = false;
+        bool bFoundSound = false;
 
         while (xr.Read())
         {
@@ -184,6 +185,7 @@ public class Dialog : GameScene
                         break;
                     case "snd":
                         m_sounds.Add(Resources.Load("Sounds/Dialogs/" + xr.GetAttribute("sKey")) as AudioClip);
+                        bFoundSound = true;
                         break;
                 }
             }
@@ -195,6 +197,11 @@ public class Dialog : GameScene
                     {
                         // No title ? We add an empty one
                         m_sTitles.Add(string.Empty);
+                    }
+                    if (bFoundSound == false)
+                    {
+                        // No sound ? We add an empty one
+                        m_sounds.Add(null);
                     }
                     break;
                 }

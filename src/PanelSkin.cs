@@ -20,6 +20,7 @@ public class PanelSkin : MonoBehaviour
     {
         m_fArrowOffset = fArrowOffset;
         m_nArrow = nArrow;
+        bool bSkinned = (m_Sprites != null);
 
         if (m_Sprites != null)
         {
@@ -36,8 +37,9 @@ public class PanelSkin : MonoBehaviour
             m_vSize = new Vector3(100.0f, 100.0f, 1.0f);
             m_vCenter = Vector3.zero;
         }
-        else
+        else if (bSkinned == false)
         {
+            // Once skinned, the collider holds the skin's grown size : keep the panel's own
             m_vSize = collider.size;
             m_vCenter = collider.center;
         }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -103,6 +105,31 @@ public class TitleAndDialogTests
 		Assert.Equal(GameSingleton.BGM_VOLUME_FADED, Play.Sound("Dialog").volume);
 		Play.Click("btnNextRight");
 		Assert.Null(Play.Sound("Voice1"));
+	}
+
+	[Fact]
+	public void StateWithoutVoice_PlaysNone_TheLaterStatePlaysItsOwn()
+	{
+		File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Config", "dialog9.xml"),
+			"<dialog><bgm asset=\"Dialog\"/><state><txt sKey=\"TXT_D0_00\"/></state><state><txt sKey=\"TXT_D0_03\"/><snd sKey=\"Voice3\"/></state></dialog>");
+		Play.Start();
+		GameSingleton.Instance.InitDialog(9);
+		Assert.Null(Play.Sound("Voice3"));
+		Play.Click("btnNext");
+		Assert.NotNull(Play.Sound("Voice3"));
+	}
+
+	[Fact]
+	public void PopupSkinInitAgain_KeepsThePanelsSize()
+	{
+		Play.Start();
+		Play.Click("btnStart");
+		PanelSkin skin = GameObject.Find("PopupPanel(Clone)").GetComponent<PanelSkin>();
+		Vector3 vSize = skin.GetSize();
+		GameSingleton.Instance.Hud.InitPopupSkin();
+		Scene.Wait(Scene.FRAME);
+		Assert.Equal(vSize.x, skin.GetSize().x);
+		Assert.Equal(vSize.y, skin.GetSize().y);
 	}
 
 	[Fact]
