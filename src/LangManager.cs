@@ -57,7 +57,7 @@ public class LangManager : MonoBehaviour
 						
 		if( sFile != null && sFile != string.Empty )
 		{
-			if( sFile[0].GetHashCode() == 0xFEFF )
+			if( sFile[0] == '\uFEFF' )
 				sFile								= sFile.Substring( 1 );
 			string[] lines						= sFile.Split( new char[] { '\n' } );
 												
@@ -67,7 +67,7 @@ public class LangManager : MonoBehaviour
 				string parsedLine				= lines[i].Replace("\\n", "\n");
 				string[] values					= parsedLine.Split(new char[] { ';' });
 				
-				if( values.Length > 1 )
+				if( values.Length > nColumn + 1 )
 				{	
 					if( dictionnary == null )
 					{
@@ -75,7 +75,7 @@ public class LangManager : MonoBehaviour
 					}
 					else
 					{
-						dictionnary.Add(values[0], values[ nColumn + 1 ] );
+						dictionnary[ values[0] ] = values[ nColumn + 1 ];
 					}
 				}
 			}

@@ -17,7 +17,7 @@ public class Tools
 						
 		if( !string.IsNullOrEmpty( sFile ) )
 		{
-			if( sFile[0].GetHashCode() == 0xFEFF )
+			if( sFile[0] == '\uFEFF' )
 				sFile						= sFile.Substring(1);
 		}
 		
@@ -58,7 +58,7 @@ public class Tools
 	{
 		try
 		{
-			float fValue					= float.Parse( xr.GetAttribute( sName ) );
+			float fValue					= float.Parse( xr.GetAttribute( sName ), System.Globalization.CultureInfo.InvariantCulture );
 			return( fValue );
 		}
 		catch( System.ArgumentNullException )

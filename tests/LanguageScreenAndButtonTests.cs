@@ -43,6 +43,28 @@ public class LanguageScreenAndButtonTests
 	}
 
 	[Fact]
+	public void TextsWithAShortRowAndARepeatedId_FillEveryLanguage()
+	{
+		Engine.Reset();
+		TextAsset texts = Resources.Load("Texts/Texts") as TextAsset;
+		string sTexts = texts.text;
+		texts.text += "TXT_SHORT;Seulement en français\nTXT_START;Démarrer;Go\n";
+		try
+		{
+			LangManager lang = LangManager.Instance;
+			Assert.Equal("Go", lang.GetString("TXT_START"));
+			Assert.Equal("Welcome", lang.GetString("TXT_ACCUEIL"));
+			Assert.Equal(string.Empty, lang.GetString("TXT_SHORT"));
+			lang.ChangeCurrentLanguage(0);
+			Assert.Equal("Seulement en français", lang.GetString("TXT_SHORT"));
+		}
+		finally
+		{
+			texts.text = sTexts;
+		}
+	}
+
+	[Fact]
 	public void WideScreen_RendersIntoATextureWithBorders_RemapsTheMouse_ReChecksWhenFullScreenIsSwitched()
 	{
 		Play.Start(1920, 1080, true);

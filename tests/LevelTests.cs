@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -50,6 +51,21 @@ public class LevelTests
 		Assert.Equal(0f, bad0.HP);
 		Assert.False(bad0.Active);
 		Assert.False(bad0.gameObject.active);
+	}
+
+	[Fact]
+	public void LevelXml_ReadsItsDecimals_OnADeviceWithACommaDecimalSeparator()
+	{
+		Play.ToLevel(0);
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
+		Play.Click("btnNextLevel");
+		Play.Click("btnSkip(Clone)");
+		Level level = (Level)GameSingleton.Instance.GameScene;
+		Play.Until(15);
+		Assert.Equal((1f + Mathf.Sin(2f * level.GameTime * 0.0873f + 0.25f * Mathf.PI - Mathf.PI / 2f)) * 0.5f, level.Helmet, 2);
 	}
 
 	[Fact]
