@@ -310,10 +310,11 @@ public class TextPopup : MonoBehaviour
             float fSpriteWidth = m_currentSprite.GetComponent<PackedSprite>().width;
             float fSpriteHeight = m_currentSprite.GetComponent<PackedSprite>().height;
 
-            int titleHeight = Mathf.RoundToInt((float)(m_titleText.GetDisplayLineCount() + 1) * m_titleText.characterSize * m_titleText.transform.localScale.y * m_titleText.lineSpacing * m_heightFactor + fSpriteHeight);
+            int titleHeight = (m_titleText == null) ? Mathf.RoundToInt(fSpriteHeight) : Mathf.RoundToInt((float)(m_titleText.GetDisplayLineCount() + 1) * m_titleText.characterSize * m_titleText.transform.localScale.y * m_titleText.lineSpacing * m_heightFactor + fSpriteHeight);
             if (titleHeight > height)
             {
                 height = titleHeight;
+                m_boxCollider.size = new Vector3(width, height, m_boxCollider.size.z);
             }
 
             // Display the sprite on the left, so we move the text on the right

@@ -50,6 +50,11 @@ public class TranslationScript : MonoBehaviour
         UpdateText();
     }
     
+    private void OnDestroy()
+    {
+        LangManager.Instance.RemoveLanguageChangedDelegate( new LanguageChangedDelegate( LanguageChangeDelegate ) );
+    }
+    
     private void LanguageChangeDelegate()
     {
         UpdateText();
