@@ -310,7 +310,7 @@ public class TextPopup : MonoBehaviour
             float fSpriteWidth = m_currentSprite.GetComponent<PackedSprite>().width;
             float fSpriteHeight = m_currentSprite.GetComponent<PackedSprite>().height;
 
-            int titleHeight = (m_titleText == null) ? Mathf.RoundToInt(fSpriteHeight) : Mathf.RoundToInt((float)(m_titleText.GetDisplayLineCount() + 1) * m_titleText.characterSize * m_titleText.transform.localScale.y * m_titleText.lineSpacing * m_heightFactor + fSpriteHeight);
+            int titleHeight = Mathf.RoundToInt((m_titleText == null ? 0.0f : (float)(m_titleText.GetDisplayLineCount() + 1) * m_titleText.characterSize * m_titleText.transform.localScale.y * m_titleText.lineSpacing * m_heightFactor) + fSpriteHeight);
             if (titleHeight > height)
             {
                 height = titleHeight;
