@@ -267,27 +267,27 @@ public class Hud : MonoBehaviour
         m_endLevel.SetActiveRecursively( true );
         m_calendarFlash.gameObject.SetActiveRecursively( false );
 
-        string material = String.Empty;
+        string sTxtId = String.Empty;
         switch ( nType )
         {
             case 0: 
-                material = "TXT_WIN";
+                sTxtId = "TXT_WIN";
                 m_levelRestartButton.gameObject.SetActiveRecursively( false );
                 break;
             case 1: 
-                material = "TXT_LOOSE_0";
+                sTxtId = "TXT_LOOSE_0";
                 m_levelContinueButton.gameObject.SetActiveRecursively( false );
                 break;
             case 2: 
-                material = "TXT_LOOSE_1";
+                sTxtId = "TXT_LOOSE_1";
                 m_levelContinueButton.gameObject.SetActiveRecursively( false );
                 break;
             case 3: 
-                material = "TXT_LOOSE_2";
+                sTxtId = "TXT_LOOSE_2";
                 m_levelContinueButton.gameObject.SetActiveRecursively( false );
                 break;
         }
-        m_endLevelPanel.SetTextId( material, false );
+        m_endLevelPanel.SetTextId( sTxtId, false );
         
     }
 	public void ShowSentence( string sTxtId, float fArrowOffset = 0f, int nTalker = -1 )
@@ -468,15 +468,15 @@ public class Hud : MonoBehaviour
         m_calendarFlash.gameObject.SetActiveRecursively( false );
         m_rulesStartButton.Text = LangManager.Instance.GetString( "TXT_BEGIN" );
         m_nCurrentRulesPanel = -1;
-        float fBadCellsBarWidth = 0.31445312f;
+        float fCellsBarWidth = 0.31445312f;
         // Barre de vie bonnes cellules
         Rect r = m_goodCellsBar.GetUVs();
-        r.width = fBadCellsBarWidth;
+        r.width = fCellsBarWidth;
         m_goodCellsBar.SetUVs( r );
         // Barre de vie mauvaises cellules
         r = m_badCellsBar.GetUVs();
         r.x = m_fStartBadCellsBarXUV;
-        r.width = fBadCellsBarWidth;
+        r.width = fCellsBarWidth;
         m_badCellsBar.SetUVs( r );
         ResetCalendarZoom();
         ResetSunZoom();
@@ -607,10 +607,10 @@ public class Hud : MonoBehaviour
                 fHp += entity.Value.HP;
         }
         fHp = fHp / ( float )nCellCount * 0.01f;
-        float fBadCellsBarWidth = 0.31445312f;
+        float fGoodCellsBarWidth = 0.31445312f;
         // Applique la nouvelle taille de la barre a l'uv
         Rect rUVs = m_goodCellsBar.GetUVs();
-        rUVs.width = fBadCellsBarWidth * fHp;
+        rUVs.width = fGoodCellsBarWidth * fHp;
         m_goodCellsBar.SetUVs( rUVs );
         return fHp;
     }
