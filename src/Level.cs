@@ -639,7 +639,7 @@ public class Level : GameScene
 		if( fValue >= 0.75f ) 	return 1.0f;
 		if( fValue >= 0.50f ) 	return 0.8f;
 		if( fValue >= 0.25f )	return 0.6f;
-		return m_fGoodCellsAvgHpWarning;
+		return 0.4f;
 	}
 	
 	public override bool IsPaused()
