@@ -165,7 +165,6 @@ public class Hud : MonoBehaviour
                     if ( !ps.gameObject.active )
                         ps.gameObject.SetActiveRecursively( true );
                     ps.transform.localRotation = ps.transform.localRotation * Quaternion.AngleAxis( -0.5f, Vector3.forward );
-                    ps.transform.localScale = ps.transform.localScale;
                 }
             }
             // 1er etat
@@ -587,7 +586,7 @@ public class Hud : MonoBehaviour
         if ( fHp <= 0f )
             fHp = 0.0001f;
         else
-            fHp = fHp / ( float )nCellCount * 0.01f;
+            fHp = fHp / nCellCount * 0.01f;
         float fBadCellsBarWidth = 0.31445312f;
         // Applique la nouvelle taille de la barre a l'uv
         Rect rUVs = m_badCellsBar.GetUVs();
@@ -606,7 +605,7 @@ public class Hud : MonoBehaviour
             if ( entity.Value.Active && entity.Value is GoodCell )
                 fHp += entity.Value.HP;
         }
-        fHp = fHp / ( float )nCellCount * 0.01f;
+        fHp = fHp / nCellCount * 0.01f;
         float fGoodCellsBarWidth = 0.31445312f;
         // Applique la nouvelle taille de la barre a l'uv
         Rect rUVs = m_goodCellsBar.GetUVs();

@@ -300,7 +300,7 @@ public class TextPopup : MonoBehaviour
         {
             width = m_infoText.TotalWidth * 1.5f;
         }
-        int height = Mathf.RoundToInt((float)nRow * m_infoText.characterSize * m_infoText.transform.localScale.y * m_infoText.lineSpacing * m_heightFactor);
+        int height = Mathf.RoundToInt(nRow * m_infoText.characterSize * m_infoText.transform.localScale.y * m_infoText.lineSpacing * m_heightFactor);
         m_boxCollider.size = new Vector3(width, height, m_boxCollider.size.z);
         m_infoText.transform.localPosition = Vector3.zero;
 
@@ -310,7 +310,7 @@ public class TextPopup : MonoBehaviour
             float fSpriteWidth = m_currentSprite.GetComponent<PackedSprite>().width;
             float fSpriteHeight = m_currentSprite.GetComponent<PackedSprite>().height;
 
-            int titleHeight = Mathf.RoundToInt((m_titleText == null ? 0.0f : (float)(m_titleText.GetDisplayLineCount() + 1) * m_titleText.characterSize * m_titleText.transform.localScale.y * m_titleText.lineSpacing * m_heightFactor) + fSpriteHeight);
+            int titleHeight = Mathf.RoundToInt((m_titleText == null ? 0.0f : (m_titleText.GetDisplayLineCount() + 1) * m_titleText.characterSize * m_titleText.transform.localScale.y * m_titleText.lineSpacing * m_heightFactor) + fSpriteHeight);
             if (titleHeight > height)
             {
                 height = titleHeight;
@@ -339,12 +339,12 @@ public class TextPopup : MonoBehaviour
         if (m_titleText != null && string.IsNullOrEmpty(m_titleText.Text) == false)
         {
             m_infoText.transform.localPosition += new Vector3(0.0f, -m_titleText.GetDisplayLineCount() * m_titleText.characterSize * m_titleText.transform.localScale.y * m_titleText.lineSpacing * m_heightFactor, -1.0f);
-            m_titleText.transform.localPosition = new Vector3(0.0f, (float)height * 0.5f - m_titleText.characterSize * m_titleText.transform.localScale.y * m_titleText.lineSpacing, -1.0f);
+            m_titleText.transform.localPosition = new Vector3(0.0f, height * 0.5f - m_titleText.characterSize * m_titleText.transform.localScale.y * m_titleText.lineSpacing, -1.0f);
         }
 
         if (m_nextButtons != null && m_nCurrentNextButton < m_nextButtons.Length)
         {
-            m_nextButtons[m_nCurrentNextButton].transform.localPosition = new Vector3((float)width * 0.5f + m_nextButtonOffset.x, -(float)height * 0.5f + m_nextButtonOffset.y, -10.0f);
+            m_nextButtons[m_nCurrentNextButton].transform.localPosition = new Vector3(width * 0.5f + m_nextButtonOffset.x, -height * 0.5f + m_nextButtonOffset.y, -10.0f);
         }
     }
 
