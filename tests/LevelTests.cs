@@ -60,12 +60,20 @@ public class LevelTests
 		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
 		comma.NumberFormat.NumberDecimalSeparator = ",";
 		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo culture = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = comma;
-		Play.Click("btnNextLevel");
-		Play.Click("btnSkip(Clone)");
-		Level level = (Level)GameSingleton.Instance.GameScene;
-		Play.Until(15);
-		Assert.Equal((1f + Mathf.Sin(2f * level.GameTime * 0.0873f + 0.25f * Mathf.PI - Mathf.PI / 2f)) * 0.5f, level.Helmet, 2);
+		try
+		{
+			Play.Click("btnNextLevel");
+			Play.Click("btnSkip(Clone)");
+			Level level = (Level)GameSingleton.Instance.GameScene;
+			Play.Until(15);
+			Assert.Equal((1f + Mathf.Sin(2f * level.GameTime * 0.0873f + 0.25f * Mathf.PI - Mathf.PI / 2f)) * 0.5f, level.Helmet, 2);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
