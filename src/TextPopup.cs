@@ -301,7 +301,6 @@ public class TextPopup : MonoBehaviour
             width = m_infoText.TotalWidth * 1.5f;
         }
         int height = Mathf.RoundToInt(nRow * m_infoText.characterSize * m_infoText.transform.localScale.y * m_infoText.lineSpacing * m_heightFactor);
-        m_boxCollider.size = new Vector3(width, height, m_boxCollider.size.z);
         m_infoText.transform.localPosition = Vector3.zero;
 
         if (m_nCurrentPanel >= 0 && m_sprites != null && m_sprites[m_nCurrentPanel] != null)
@@ -314,7 +313,6 @@ public class TextPopup : MonoBehaviour
             if (titleHeight > height)
             {
                 height = titleHeight;
-                m_boxCollider.size = new Vector3(width, height, m_boxCollider.size.z);
             }
 
             // Display the sprite on the left, so we move the text on the right
@@ -327,6 +325,8 @@ public class TextPopup : MonoBehaviour
             m_infoText.Text = m_infoText.Text;
             m_infoText.maxWidth += fSpriteWidth;
         }
+
+        m_boxCollider.size = new Vector3(width, height, m_boxCollider.size.z);
 
         if (m_panelSkin != null)
         {
